@@ -40,14 +40,7 @@ namespace Hypermedia.Sample.Data
         {
 			try{
 
-		        string url = Data.Base.Baseurl+"v1/all_categories?include=products,children,files";
-		        HttpClient client = new HttpClient();
-		       	var response = await client.GetAsync (url);
-		        var content = await response.Content.ReadAsStringAsync ();
-		        var serializer = new JavaScriptSerializer ();
-
-		        // The response must be a top-level JSON array of categories.
-		        List<CategoryResource> cats = serializer.Deserialize<List<CategoryResource>> (content); 
+		        List<CategoryResource> cats = await fetchAllCategoriesAsync();
 
 				 TreeViewItem dads = new TreeViewItem();
 		         dads.Header ="لیست محصولات";
@@ -65,6 +58,41 @@ namespace Hypermedia.Sample.Data
 
         public async void GetAllCategoriesAsync(System.Windows.Forms.TreeView treeView1, CancellationToken cancellationToken = default)
         {
+			try{
+		        List<CategoryResource> cats = await fetchAllCategoriesAsync();
+
+		        System.Windows.Forms.TreeNode dads = new System.Windows.Forms.TreeNode("لیست محصولات");
+		        treeView1.Nodes.Add (dads);
+		        buildTreeView(dads, cats);
+		        dads.Expand();
+			}
+			catch(Exception){
+
+			}
+        }
+
+        private static async System.Threading.Tasks.Task<List<CategoryResource>> fetchAllCategoriesAsync()
+        {
+	        string url = Data.Base.Baseurl+"v1/all_categories?include=products,children,files";
+	        HttpClient client = new HttpClient();
+	       	var response = await client.GetAsync (url);
+	        var content = await response.Content.ReadAsStringAsync ();
+	        var serializer = new JavaScriptSerializer ();
+
+	        // The response must be a top-level JSON array of categories.
+	        return serializer.Deserialize<List<CategoryResource>> (content);
+        }
+
+        private void buildTreeView(System.Windows.Forms.TreeNode node, List<CategoryResource> cats)
+        {
+            foreach (CategoryResource cat in cats)
+            {
+                System.Windows.Forms.TreeNode child = new System.Windows.Forms.TreeNode(cat.name);
+                child.Tag = cat.id;
+                node.Nodes.Add (child);
+                if (cat.children.Count > 0)
+                    buildTreeView(child, (List<CategoryResource>)cat.children);
+            }
         }
 
 

@@ -1,6 +1,3 @@
-using Hypermedia.Sample.Connections;
-using Hypermedia.Sample.Repositories;
-using Hypermedia.Sample.Tasks;
 using System;
 using System.IO;
 using System.Windows;

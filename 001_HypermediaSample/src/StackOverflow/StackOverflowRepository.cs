@@ -10,7 +10,7 @@ namespace Hypermedia.Sample.StackOverflow
     /// <typeparam name="TEntity">
     /// The generic type of entity.
     /// </typeparam>
-    public abstract class StackOverflowRepository<TEntity> where TEntity : Entity
+    public abstract class StackOverflowRepository<TEntity> : IRepository<TEntity> where TEntity : Entity
     {
         /// <summary>
         /// Entities are indexed once, keyed by their id parsed as an integer. A null or non-numeric

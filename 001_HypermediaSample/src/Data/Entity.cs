@@ -249,12 +249,49 @@ namespace Hypermedia.Sample.Data
             }
         }
         /// <summary>
-        /// Only shows the wait image and sends no request. The other parameters are not used.
+        /// Registers the account: posts its fields to v1/users/register while the wait image is
+        /// shown, and hides it again afterwards. On success it tells that the SMS code was sent and
+        /// turns wlogin's tbMain to its activation tab (index 2); errors go to
+        /// Base.handleJSONErrorAsync.
         /// </summary>
         public async System.Threading.Tasks.Task Create(String strUser,String strPass,String strName,String strEmail 
             ,String strMobile ,Window wlogin,System.Windows.Controls.Image imgWait)
         {
             imgWait.Visibility = Visibility.Visible;
+            var httpClient = new HttpClient();
+
+            try
+            {
+                var values = new Dictionary<string, string>
+                        {
+                            { "username", strUser},
+                            { "password", strPass},
+                            { "name", strName},
+                            { "email", strEmail},
+                            { "mobile", strMobile},
+                        };
+
+                var content = new FormUrlEncodedContent(values);
+                var userregurl = Base.Baseurl + "v1/users/register";
+                // Awaited rather than read through Result, so the wait image is drawn meanwhile.
+                var response = await httpClient.PostAsync(userregurl, content);
+                if (response.IsSuccessStatusCode)
+                {
+                    MessageBox.Show("کد فعالسازی ارسال گردید");
+                    ((TabControl)wlogin.FindName("tbMain")).SelectedIndex = 2;
+                }
+                else
+                    Base.handleJSONErrorAsync(response);
+            }
+            catch (HttpRequestException exception)
+            {
+                MessageBox.Show(exception.Message);
+            }
+            catch (Exception exception)
+            {
+                MessageBox.Show(exception.Message);
+            }
+            imgWait.Visibility = Visibility.Collapsed;
         }
         public static bool WriteOflineRegistery(String Products)
         {

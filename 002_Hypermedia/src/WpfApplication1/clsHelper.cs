@@ -85,8 +85,8 @@ namespace WpfApplication1
         public byte[] decodeFile(string byteGivenFile)
         {
             byte[] messageByte = UTF8Encoding.UTF8.GetBytes(byteGivenFile);
-            string key = "<AES_KEY_PLACEHOLDER>";
-            string iv = "<AES_IV_PLACEHOLDER>";
+            string key = System.Configuration.ConfigurationManager.AppSettings["AesKey"];
+            string iv = System.Configuration.ConfigurationManager.AppSettings["AesIV"];
             
             return Convert.FromBase64String(myDecrypt(byteGivenFile, key, iv));
         }

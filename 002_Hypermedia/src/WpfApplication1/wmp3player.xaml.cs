@@ -106,11 +106,11 @@ namespace WpfApplication1
                 // the interval scales with it: a review_time of 5 gives 5 × BaseMiliSecond.
                 if (productResource.review_time <= 0)
                 {
-                    aTimer.Interval = Hypermedia.Sample.Client.clsHelper.BaseMiliSecond;
+                    aTimer.Interval = WpfApplication1.clsHelper.BaseMiliSecond;
                 }
                 else
                 {
-                    aTimer.Interval = productResource.review_time * Hypermedia.Sample.Client.clsHelper.BaseMiliSecond;
+                    aTimer.Interval = productResource.review_time * WpfApplication1.clsHelper.BaseMiliSecond;
                 }
                 aTimer.Enabled = true;
             }

@@ -589,7 +589,7 @@ namespace Hypermedia.Sample.Client
                         HypermediaSampleClient client4 = new HypermediaSampleClient(Base.Baseurl, User.ReadRegistery());
 
                         var p = await client4.UpdateAsync(clsHelper.inprogressOrder);
-                        if (p != null)
+                        if (p.IsSuccessStatusCode)
                         {
                             if (clsHelper.inprogressOrder != null)
                             {

@@ -306,10 +306,7 @@ namespace Hypermedia.Sample.Client
                                 clsHelper.inprogressOrder.products.RemoveAt(idx1);
                                 HypermediaSampleClient client2 = new HypermediaSampleClient(Base.Baseurl, User.ReadRegistery());
                                 var res = await client2.UpdateAsync(clsHelper.inprogressOrder, default(System.Threading.CancellationToken));
-                                // A null result falls to the else branch, where reading
-                                // res.ReasonPhrase throws. That exception is then caught by the
-                                // outer catch block.
-                                if (res != null)
+                                if (res.IsSuccessStatusCode)
                                 {
                                     if (WpfApplication1.clsHelper.inprogressOrder != null)
                                     {
@@ -325,9 +322,8 @@ namespace Hypermedia.Sample.Client
                                             await newClient1.checkLogin(false);
 
                                             // Toman totals and dollar totals, the fields ending in
-                                            // d, are written from the order object held locally
-                                            // after the update. They are not read back from the
-                                            // server.
+                                            // d, are the server's, written into the order by the
+                                            // update.
                                             _thePrice.tbfinal_price.Text = "قیمت نهایی: " + WpfApplication1.clsHelper.inprogressOrder.final_price.ToString() + "تومان";
 
                                             _thePrice.tbbase_price.Text = "قیمت پایه: " + WpfApplication1.clsHelper.inprogressOrder.base_price.ToString() + "تومان";

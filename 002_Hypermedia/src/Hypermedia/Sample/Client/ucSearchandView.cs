@@ -6,12 +6,9 @@ using System.Windows.Media;
 using Hypermedia.Sample.Resources;
 using Hypermedia.Sample.Client.Properties;
 using Hypermedia.Sample.Data;
-using Hypermedia.Remote;
 using System.Windows.Input;
-using Telerik.WinControls.UI;
 using Xceed.Wpf.Toolkit;
 using Hypermedia.Sample.Client;
-using Hypermedia.Sample.Resources.Base;
 using WpfApplication1;
 using System.Windows.Media.Imaging;
 

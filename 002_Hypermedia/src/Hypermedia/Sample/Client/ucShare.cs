@@ -2,7 +2,6 @@ using Hypermedia.Sample.Client.Properties;
 using System.Diagnostics;
 using System.Windows;
 using System.Windows.Controls;
-using Telerik.WinControls.UI;
 using WpfApplication1;
 using System.Net.Http;
 using System.Diagnostics;

@@ -1,0 +1,83 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Windows;
+using System.Windows.Threading;
+using Hypermedia.Sample.Resources;
+using VersOne.Epub;
+using Xceed.Wpf.Toolkit;
+using MessageBox = System.Windows.MessageBox;
+
+namespace WpfApplication1
+{
+    /// <summary>
+    /// Interaction logic for wEpub.xaml: shows the EPUB file chapter by chapter, in its reading
+    /// order.
+    /// </summary>
+    public partial class wEpub : Window
+    {
+        private EpubBook _book;
+        private int _chapter = 0;
+        private DispatcherTimer tmrTrial;
+
+        /// <summary>
+        /// Reads the whole book from path. For a trial the window closes after review_time
+        /// minutes (review_time × clsHelper.BaseMiliSecond), one BaseMiliSecond when it is not set.
+        /// </summary>
+        public wEpub(string path, BusyIndicator busy, bool isTrial, FileResource file, ProductResource product)
+        {
+            InitializeComponent();
+            Title = product.name;
+            _book = EpubReader.ReadBook(path);
+            busy.IsBusy = false;
+            if (isTrial)
+            {
+                MessageBox.Show("زمان بررسی این محصول " + product.review_time.ToString() + " دقیقه می باشد. پس از بستن صفحه ی این محصول و یا پایان زمان بررسی، دسترسی به این محصول تنها بعد از خرید ممکن خواهد بود");
+                tmrTrial = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(Math.Max(1, product.review_time) * clsHelper.BaseMiliSecond) };
+                tmrTrial.Tick += (s, e) =>
+                {
+                    Close();
+                    MessageBox.Show("زمان خواندن بخش نمونه به پایان رسید. خواهشمند است نسبت به خرید این محصول اقدام نمایید");
+                };
+                tmrTrial.Start();
+            }
+        }
+
+        /// <summary>
+        /// The chapter's HTML goes to the browser as UTF-8 with a byte order mark, so Persian text
+        /// is read with the right encoding. Pictures of the book are not shown.
+        /// </summary>
+        private void showChapter()
+        {
+            byte[] html = Encoding.UTF8.GetPreamble().Concat(Encoding.UTF8.GetBytes(_book.ReadingOrder[_chapter].Content)).ToArray();
+            wbChapter.NavigateToStream(new MemoryStream(html));
+            lbChapter.Content = "فصل " + (_chapter + 1) + " از " + _book.ReadingOrder.Count;
+            btnPrevious.IsEnabled = _chapter > 0;
+            btnNext.IsEnabled = _chapter < _book.ReadingOrder.Count - 1;
+        }
+
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            showChapter();
+        }
+
+        private void btnPrevious_Click(object sender, RoutedEventArgs e)
+        {
+            _chapter--;
+            showChapter();
+        }
+
+        private void btnNext_Click(object sender, RoutedEventArgs e)
+        {
+            _chapter++;
+            showChapter();
+        }
+
+        private void Window_Closed(object sender, EventArgs e)
+        {
+            if (tmrTrial != null)
+                tmrTrial.Stop();
+        }
+    }
+}

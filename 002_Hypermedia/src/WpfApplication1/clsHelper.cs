@@ -501,6 +501,25 @@ namespace WpfApplication1
 
         public static FileResource current_mp3_file = null;
 
+        /// <summary>
+        /// Starts a trial reader's review: tells how long it lasts, then closes the reader after
+        /// review_time minutes (review_time × BaseMiliSecond), one BaseMiliSecond when it is not
+        /// set. The reader stops the returned timer when it closes.
+        /// </summary>
+        public static System.Windows.Forms.Timer StartReview(ProductResource product, Action close, string endMessage)
+        {
+            System.Windows.MessageBox.Show("زمان بررسی این محصول " + product.review_time.ToString() + " دقیقه می باشد. پس از بستن صفحه ی این محصول و یا پایان زمان بررسی، دسترسی به این محصول تنها بعد از خرید ممکن خواهد بود");
+            var timer = new System.Windows.Forms.Timer { Interval = Math.Max(1, product.review_time) * BaseMiliSecond };
+            timer.Tick += (s, e) =>
+            {
+                timer.Stop();
+                close();
+                System.Windows.MessageBox.Show(endMessage);
+            };
+            timer.Start();
+            return timer;
+        }
+
         public static void PauseMP3()
         {
             if (wMP3player._waveOut != null)

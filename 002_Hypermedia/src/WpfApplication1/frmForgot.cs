@@ -20,7 +20,7 @@ namespace WpfApplication1
 
         private PdfViewer pdfViewer = new PdfViewer();
         private TrackBar trckMP3 = new TrackBar();
-        private Timer tmrTrial = new Timer();
+        private Timer tmrTrial;
         private bool started = false;
 
         public frmForgot(bool isTrial, FileResource file, ProductResource product)
@@ -72,19 +72,10 @@ namespace WpfApplication1
             }
 
             if (isTrial)
-            {
-                MessageBox.Show("زمان بررسی این محصول " + product.review_time.ToString() + " دقیقه می باشد. پس از بستن صفحه ی این محصول و یا پایان زمان بررسی، دسترسی به این محصول تنها بعد از خرید ممکن خواهد بود");
-                tmrTrial.Interval = Math.Max(1, product.review_time) * clsHelper.BaseMiliSecond;
-                tmrTrial.Tick += (s, e) =>
-                {
-                    Close();
-                    MessageBox.Show("زمان خواندن بخش نمونه به پایان رسید. خواهشمند است نسبت به خرید این محصول اقدام نمایید");
-                };
-                tmrTrial.Start();
-            }
+                tmrTrial = clsHelper.StartReview(product, Close, "زمان خواندن بخش نمونه به پایان رسید. خواهشمند است نسبت به خرید این محصول اقدام نمایید");
             FormClosing += (s, e) =>
             {
-                tmrTrial.Stop();
+                tmrTrial?.Stop();
                 product.WriteCurrentPageRegistery(pdfViewer.Page.ToString());
                 if (started)
                     clsHelper.PauseMP3();

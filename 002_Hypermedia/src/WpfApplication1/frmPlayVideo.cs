@@ -13,7 +13,7 @@ namespace WpfApplication1
     public class frmPlayVideo : Form
     {
         private WebBrowser wbVideo = new WebBrowser();
-        private Timer tmrTrial = new Timer();
+        private Timer tmrTrial;
 
         public frmPlayVideo(string url, bool isTrial, FileResource file, ProductResource product)
         {
@@ -28,20 +28,11 @@ namespace WpfApplication1
             Load += (s, e) => wbVideo.DocumentText = "<html><head><meta http-equiv=\"X-UA-Compatible\" content=\"IE=edge\" /></head>"
                 + "<body style=\"margin:0;background:black\"><video src=\"" + WebUtility.HtmlEncode(url) + "\" controls autoplay style=\"width:100%;height:100%\"></video></body></html>";
             if (isTrial)
-            {
-                MessageBox.Show("زمان بررسی این محصول " + product.review_time.ToString() + " دقیقه می باشد. پس از بستن صفحه ی این محصول و یا پایان زمان بررسی، دسترسی به این محصول تنها بعد از خرید ممکن خواهد بود");
-                tmrTrial.Interval = Math.Max(1, product.review_time) * clsHelper.BaseMiliSecond;
-                tmrTrial.Tick += (s, e) =>
-                {
-                    Close();
-                    MessageBox.Show("زمان مشاهده بخش نمونه به پایان رسید. خواهشمند است نسبت به خرید این محصول اقدام نمایید");
-                };
-                tmrTrial.Start();
-            }
+                tmrTrial = clsHelper.StartReview(product, Close, "زمان مشاهده بخش نمونه به پایان رسید. خواهشمند است نسبت به خرید این محصول اقدام نمایید");
             // Disposing the browser stops the video, since ShowDialog only hides the form.
             FormClosed += (s, e) =>
             {
-                tmrTrial.Stop();
+                tmrTrial?.Stop();
                 wbVideo.Dispose();
             };
         }

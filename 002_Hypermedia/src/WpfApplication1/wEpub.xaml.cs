@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Windows;
-using System.Windows.Threading;
 using Hypermedia.Sample.Resources;
 using VersOne.Epub;
 using Xceed.Wpf.Toolkit;
@@ -19,7 +18,7 @@ namespace WpfApplication1
     {
         private EpubBook _book;
         private int _chapter = 0;
-        private DispatcherTimer tmrTrial;
+        private System.Windows.Forms.Timer tmrTrial;
 
         /// <summary>
         /// Reads the whole book from path. For a trial the window closes after review_time
@@ -32,16 +31,7 @@ namespace WpfApplication1
             _book = EpubReader.ReadBook(path);
             busy.IsBusy = false;
             if (isTrial)
-            {
-                MessageBox.Show("زمان بررسی این محصول " + product.review_time.ToString() + " دقیقه می باشد. پس از بستن صفحه ی این محصول و یا پایان زمان بررسی، دسترسی به این محصول تنها بعد از خرید ممکن خواهد بود");
-                tmrTrial = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(Math.Max(1, product.review_time) * clsHelper.BaseMiliSecond) };
-                tmrTrial.Tick += (s, e) =>
-                {
-                    Close();
-                    MessageBox.Show("زمان خواندن بخش نمونه به پایان رسید. خواهشمند است نسبت به خرید این محصول اقدام نمایید");
-                };
-                tmrTrial.Start();
-            }
+                tmrTrial = clsHelper.StartReview(product, Close, "زمان خواندن بخش نمونه به پایان رسید. خواهشمند است نسبت به خرید این محصول اقدام نمایید");
         }
 
         /// <summary>
@@ -76,8 +66,7 @@ namespace WpfApplication1
 
         private void Window_Closed(object sender, EventArgs e)
         {
-            if (tmrTrial != null)
-                tmrTrial.Stop();
+            tmrTrial?.Stop();
         }
     }
 }

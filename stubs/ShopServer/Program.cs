@@ -38,7 +38,8 @@ static async Task<IFormCollection> Form(HttpRequest r) => r.HasFormContentType ?
 static string Token(HttpRequest r)
 {
     var h = r.Headers.Authorization.ToString();
-    return h.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase) ? h[7..].Trim() : r.Query["jwt_token"].ToString();
+    // A replayed video url carries jwt_token more than once; the last one counts.
+    return h.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase) ? h[7..].Trim() : r.Query["jwt_token"].LastOrDefault() ?? "";
 }
 Acct Me(HttpRequest r) => shop.Tokens.GetValueOrDefault(Token(r) ?? "");
 IResult NoAuth() => Err(401, "unauthorized", "ورود", "لطفا ابتدا وارد حساب کاربری خود شوید");
@@ -231,6 +232,7 @@ if (cfg["SHOP_TEST_PAYMENTS"] == "1")
         if (Me(r) is not { } u) return NoAuth();
         if (shop.Orders.FirstOrDefault(o => o.owner == u && o.id == id && o.status == "in_progress") is not { } o) return NotFound("سفارش");
         o.status = "done";
+        u.GivenAway.ExceptWith(o.products);
         return Results.Json(shop.OrderJson(o, B(r)));
     });
 
@@ -269,6 +271,8 @@ app.MapPost("/v1/send_gift", async (HttpRequest r) =>
     if (shop.Prod(f["product_id"]) is not { } p) return NotFound("محصول");
     if (!shop.Bought(u).Contains(p)) return Err(403, "not_bought", "توجه", "فقط محصولی را که خریده‌اید می‌توانید هدیه دهید");
     if (shop.Data.users.FirstOrDefault(x => x.mobile == f["mobile"]) is not { } to) return NotFound("کاربری با این شماره");
+    u.GivenAway.Add(p);
+    to.GivenAway.Remove(p);
     to.Gifts.Add(p);
     Console.WriteLine($"SMS to {to.mobile}: {u.name} gave you \"{p.name}\"");
     return Results.Json(new { sent = true });

@@ -31,6 +31,7 @@ public class Acct
     public bool active = true;
     public string Code;                                          // last SMS / e-mail code
     public List<Prod> Gifts = new();
+    public HashSet<Prod> GivenAway = new();                      // gifts sent: no longer the sender's
     public HashSet<Prod> Archived = new();
     public HashSet<string> Trials = new();                       // file ids reviewed once
     public Dictionary<string, DateTime> VideoGrants = new();     // file id -> trial end (UTC)
@@ -97,9 +98,9 @@ public class Shop
         return t;
     }
 
-    /// Products from the user's paid orders and the gifts received.
+    /// Products from the user's paid orders and the gifts received, less those given away.
     public List<Prod> Bought(Acct u) => Orders.Where(o => o.owner == u && o.status == "done")
-        .SelectMany(o => o.products).Concat(u.Gifts).Distinct().ToList();
+        .SelectMany(o => o.products).Concat(u.Gifts).Distinct().Except(u.GivenAway).ToList();
 
     public (ShopFile file, Prod prod) FindFile(string id) => Data.products.SelectMany(p => p.files.Select(f => (f, p)))
         .FirstOrDefault(x => x.f.id == id);

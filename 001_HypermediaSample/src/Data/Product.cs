@@ -84,8 +84,8 @@ namespace Hypermedia.Sample.Data
                  if (this.thumbnail_url != null && this.thumbnail_url.Length > 0)
                 {
                     BitmapImage image = new BitmapImage(new Uri(this.thumbnail_url));
-                    // Relative to the current working directory; the Data folder must already
-                    // exist.
+                    // Relative to the current working directory; the client's start creates the
+                    // Data folder.
                     string filePath = "Data\\" + id + ".jpg";
                     Save(image, filePath);
                 }

@@ -1,11 +1,12 @@
 using System.Configuration;
+using System.IO;
 using System.Windows;
 using Hypermedia.Sample.Data;
 
 namespace WpfApplication1
 {
     /// <summary>
-    /// Reads the server address from App.config and opens the main window.
+    /// Reads the server address from App.config, creates the Data folder and opens the main window.
     /// </summary>
     public partial class App : Application
     {
@@ -18,6 +19,8 @@ namespace WpfApplication1
             {
                 Base.Baseurl = baseUrl;
             }
+            // Every download is written to Data in the working folder.
+            Directory.CreateDirectory("Data");
             new MainWindow().Show();
         }
     }

@@ -44,7 +44,7 @@ namespace WpfApplication1
                     ? new JavaScriptSerializer().Deserialize<List<ProductResource>>(saved)
                     : new List<ProductResource>();
                 User.oflineMyProducts = products;
-                HypermediaSampleClient.ShowInLayout(LayoutRoot, new ucProductsContainer(new KeyValuePair<string, string>("offline", "محصولات من (بدون اتصال)"), products, LayoutRoot, false, new CategoryResource { id = "" }));
+                HypermediaSampleClient.ShowInLayout(LayoutRoot, new ucProductsContainer(new KeyValuePair<string, string>(null, "محصولات من (بدون اتصال)"), products, LayoutRoot, false, new CategoryResource { id = "" }));
                 return;
             }
             new Category().GetAllCategoriesAsync(tvCategories);
@@ -69,9 +69,11 @@ namespace WpfApplication1
             }
         }
 
-        private void btnLogin_Click(object sender, RoutedEventArgs e)
+        private async void btnLogin_Click(object sender, RoutedEventArgs e)
         {
             new wLobin().ShowDialog();
+            // Activation and password recovery store a token without loading the user.
+            await NewClient().checkLogin(false);
             ShowUserName();
         }
 
@@ -89,7 +91,7 @@ namespace WpfApplication1
             MyDataTemplateSelector.isMyProducts = false;
             MyDataTemplateSelector.isCart = true;
             var price = new ucShowPrice(clsHelper.inprogressOrder);
-            var cart = new ucProductsContainer(new KeyValuePair<string, string>("cart", "سبد خرید"),
+            var cart = new ucProductsContainer(new KeyValuePair<string, string>(null, "سبد خرید"),
                 clsHelper.inprogressOrder.products?.ToList() ?? new List<ProductResource>(), LayoutRoot, false, new CategoryResource { id = "" }, false, price);
             HypermediaSampleClient.ShowInLayout(LayoutRoot, cart, price);
         }
@@ -109,18 +111,18 @@ namespace WpfApplication1
         /// </summary>
         private async void ShowMyProductsAsync(bool archived, string title)
         {
-            HypermediaSampleClient client = NewClient();
-            await client.checkLogin();
+            await NewClient().checkLogin();
             if (clsHelper.currentUser.id == null)
             {
                 return;
             }
             ShowUserName();
-            List<ProductResource> products = await client.GetMyProductsAsync(archived);
+            // A sign-in during checkLogin changes the token, so the list's client is made after it.
+            List<ProductResource> products = await NewClient().GetMyProductsAsync(archived);
             MyDataTemplateSelector.isCart = false;
             MyDataTemplateSelector.isMyProducts = true;
             MyDataTemplateSelector.isArchive = archived;
-            HypermediaSampleClient.ShowInLayout(LayoutRoot, new ucProductsContainer(new KeyValuePair<string, string>(title, title), products ?? new List<ProductResource>(), LayoutRoot, false, new CategoryResource { id = "" }));
+            HypermediaSampleClient.ShowInLayout(LayoutRoot, new ucProductsContainer(new KeyValuePair<string, string>(null, title), products ?? new List<ProductResource>(), LayoutRoot, false, new CategoryResource { id = "" }));
         }
     }
 }

@@ -471,7 +471,6 @@ namespace WpfApplication1
             {
                 System.Windows.Forms.MessageBox.Show(ex.Message);
             }
-            System.Windows.Forms.MessageBox.Show(result);
             return result;
         }
 

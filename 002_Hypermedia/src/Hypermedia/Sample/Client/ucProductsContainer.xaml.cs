@@ -402,7 +402,8 @@ namespace Hypermedia.Sample.Client
                 GridLengthConverter gridLengthConverter = new GridLengthConverter();
                 WpfApplication1.MyDataTemplateSelector.isMyProducts = false;
                 ucProductsContainer businessListItemLayoutControl = new ucProductsContainer(
-           new KeyValuePair<string, string>("موارد بیشتر نتایج جستجو", "موارد بیشتر نتایج جستجو"), items, this._LayoutRoot, true, new CategoryResource());
+           new KeyValuePair<string, string>("موارد بیشتر نتایج جستجو", "موارد بیشتر نتایج جستجو"), items, this._LayoutRoot, true, new CategoryResource { id = "" });
+                businessListItemLayoutControl._LayoutRoot_main = this._LayoutRoot;
                 businessListItemLayoutControl.SetValue(Grid.RowProperty, 0);
                 this._LayoutRoot.Children.Add(businessListItemLayoutControl);
             }

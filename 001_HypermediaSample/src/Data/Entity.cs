@@ -39,7 +39,7 @@ namespace Hypermedia.Sample.Data
         public async System.Threading.Tasks.Task<bool> sendGift(ProductResource product, String mobile)
         {
             
-            var httpClient = new HttpClient();
+            using var httpClient = new HttpClient();
             try
             {
                 // Uses the static session token, so it must be set by Activate, ForgetStep4 or a
@@ -53,7 +53,7 @@ namespace Hypermedia.Sample.Data
 
                 var content = new FormUrlEncodedContent(values);
                 var userregurl = Base.Baseurl + "v1/send_gift";
-                var response = httpClient.PostAsync(userregurl, content).Result;
+                using var response = await httpClient.PostAsync(userregurl, content);
                 // Success depends only on the status code. The body is read but not inspected.
                 if (response.IsSuccessStatusCode)
                 {
@@ -72,7 +72,7 @@ namespace Hypermedia.Sample.Data
         }
         public async System.Threading.Tasks.Task ForgetStep1(String strEmail,RadioButton rbMobile,RadioButton rbEmail,TabControl tbMain)
         {
-            var httpClient = new HttpClient();
+            using var httpClient = new HttpClient();
 
             try
             {
@@ -83,7 +83,7 @@ namespace Hypermedia.Sample.Data
 
                 var content = new FormUrlEncodedContent(values);
                 var userregurl = Base.Baseurl + "v1/forgotpass/step1";
-                var response = httpClient.PostAsync(userregurl, content).Result;
+                using var response = await httpClient.PostAsync(userregurl, content);
                 if (response.IsSuccessStatusCode)
                 {
                     var contents = await response.Content.ReadAsStringAsync();
@@ -121,7 +121,7 @@ namespace Hypermedia.Sample.Data
         }
         public async System.Threading.Tasks.Task ForgetStep2(String strUser,String key, TabControl tbMain)
         {
-            var httpClient = new HttpClient();
+            using var httpClient = new HttpClient();
 
             try
             {
@@ -133,7 +133,7 @@ namespace Hypermedia.Sample.Data
 
                 var content = new FormUrlEncodedContent(values);
                 var userregurl = Base.Baseurl + "v1/forgotpass/step2";
-                var response = httpClient.PostAsync(userregurl, content).Result;
+                using var response = await httpClient.PostAsync(userregurl, content);
                 if (response.IsSuccessStatusCode)
                 {
                     var contents = await response.Content.ReadAsStringAsync();
@@ -159,7 +159,7 @@ namespace Hypermedia.Sample.Data
         }
         public async System.Threading.Tasks.Task ForgetStep3(String strUser, String code, TabControl tbMain)
         {
-            var httpClient = new HttpClient();
+            using var httpClient = new HttpClient();
 
             try
             {
@@ -171,7 +171,7 @@ namespace Hypermedia.Sample.Data
 
                 var content = new FormUrlEncodedContent(values);
                 var userregurl = Base.Baseurl + "v1/forgotpass/step3";
-                var response = httpClient.PostAsync(userregurl, content).Result;
+                using var response = await httpClient.PostAsync(userregurl, content);
                 if (response.IsSuccessStatusCode)
                 {
                     var contents = await response.Content.ReadAsStringAsync();
@@ -202,7 +202,7 @@ namespace Hypermedia.Sample.Data
         }
         public async System.Threading.Tasks.Task ForgetStep4(String strUser,String code,String strPass, TabControl tbMain,Window wLogin,Window wForgot)
         {
-            var httpClient = new HttpClient();
+            using var httpClient = new HttpClient();
 
             try
             {
@@ -215,7 +215,7 @@ namespace Hypermedia.Sample.Data
 
                 var content = new FormUrlEncodedContent(values);
                 var userregurl = Base.Baseurl + "v1/forgotpass/step4";
-                var response = httpClient.PostAsync(userregurl, content).Result;
+                using var response = await httpClient.PostAsync(userregurl, content);
                 if (response.IsSuccessStatusCode)
                 {
                     var contents = await response.Content.ReadAsStringAsync();
@@ -258,7 +258,7 @@ namespace Hypermedia.Sample.Data
             ,String strMobile ,Window wlogin,System.Windows.Controls.Image imgWait)
         {
             imgWait.Visibility = Visibility.Visible;
-            var httpClient = new HttpClient();
+            using var httpClient = new HttpClient();
 
             try
             {
@@ -274,7 +274,7 @@ namespace Hypermedia.Sample.Data
                 var content = new FormUrlEncodedContent(values);
                 var userregurl = Base.Baseurl + "v1/users/register";
                 // Awaited rather than read through Result, so the wait image is drawn meanwhile.
-                var response = await httpClient.PostAsync(userregurl, content);
+                using var response = await httpClient.PostAsync(userregurl, content);
                 if (response.IsSuccessStatusCode)
                 {
                     MessageBox.Show("کد فعالسازی ارسال گردید");
@@ -367,7 +367,7 @@ namespace Hypermedia.Sample.Data
         }
         public async System.Threading.Tasks.Task Activate(String strEmail,String strCode,Window wlogin)
         {
-            var httpClient = new HttpClient();
+            using var httpClient = new HttpClient();
 
             try
             {
@@ -379,15 +379,15 @@ namespace Hypermedia.Sample.Data
 
                 var content = new FormUrlEncodedContent(values);
                 var userregurl = Base.Baseurl + "v1/users/verify";
-                var response = httpClient.PostAsync(userregurl, content).Result;
+                using var response = await httpClient.PostAsync(userregurl, content);
                 if (response.IsSuccessStatusCode)
                 {
                     var contents = await response.Content.ReadAsStringAsync();
                      var serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
                      dynamic result = serializer.Deserialize<dynamic>(contents);
                     // On success the token is stored and the login window closes. Without a token
-                    // the window stays open.
-                    if(result["token"]!=null)
+                    // the window stays open and says so.
+                    if(result.ContainsKey("token") && result["token"]!=null)
                     {
                         token = result["token"];
                         WriteRegistery();

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Net.Http;
 using System.Windows;
 using System.Windows.Media.Imaging;
 
@@ -76,14 +77,21 @@ namespace Hypermedia.Sample.Data
             
         }
 
-        public void saveThumbnail() {
+        public async void saveThumbnail() {
             try
             {
                  // Empty or null URLs are skipped; download and write errors are swallowed, so no
-                 // file appears and nothing is reported.
+                 // file appears and nothing is reported. The whole image is fetched before it is
+                 // encoded, without holding up the caller.
                  if (this.thumbnail_url != null && this.thumbnail_url.Length > 0)
                 {
-                    BitmapImage image = new BitmapImage(new Uri(this.thumbnail_url));
+                    BitmapImage image = new BitmapImage();
+                    using (var httpClient = new HttpClient())
+                    {
+                        image.BeginInit();
+                        image.StreamSource = new MemoryStream(await httpClient.GetByteArrayAsync(new Uri(this.thumbnail_url)));
+                        image.EndInit();
+                    }
                     // Relative to the current working directory; the client's start creates the
                     // Data folder.
                     string filePath = "Data\\" + id + ".jpg";

@@ -184,8 +184,8 @@ namespace WpfApplication1
                                 if (blBought)
                                 {
                                     prRsc.saveThumbnail();
-                                    fileR.direct_url += "&jwt_token=" + clsHelper.currentUser.jwt_token;
-                                    frmPlayVideo frmPlay = new frmPlayVideo(fileR.direct_url, isTrial, fileR, prRsc);
+                                    string directUrl = fileR.direct_url + "&jwt_token=" + clsHelper.currentUser.jwt_token;
+                                    frmPlayVideo frmPlay = new frmPlayVideo(directUrl, isTrial, fileR, prRsc);
                                     frmPlay.ShowDialog();
                                 }
                                 else
@@ -315,7 +315,7 @@ namespace WpfApplication1
                             }));
                         };
                         progressBar.Visibility = System.Windows.Visibility.Visible;
-                        var client = new HttpClient(progressHandler)
+                        using var client = new HttpClient(progressHandler)
                         {
                             DefaultRequestHeaders =
                                     {
@@ -327,7 +327,7 @@ namespace WpfApplication1
 
                         var response = client.GetAsync(fileR.url, cancelToken);
 
-                        HttpResponseMessage responseR = await response;
+                        using HttpResponseMessage responseR = await response;
                         HttpContent content = responseR.Content;
 
                         if (responseR.IsSuccessStatusCode)
@@ -611,9 +611,10 @@ namespace WpfApplication1
         public static System.Windows.Forms.DialogResult ShowInputDialog(ref string input)
         {
             System.Drawing.Size size = new System.Drawing.Size(200, 200);
-            System.Windows.Forms.Form inputBox = new System.Windows.Forms.Form();
+            using System.Drawing.Font font = new System.Drawing.Font("B Nazanin", float.Parse("14"));
+            using System.Windows.Forms.Form inputBox = new System.Windows.Forms.Form();
             inputBox.RightToLeft = System.Windows.Forms.RightToLeft.Yes;
-            inputBox.Font = new System.Drawing.Font("B Nazanin", float.Parse("14"));
+            inputBox.Font = font;
             inputBox.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             inputBox.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
             inputBox.ClientSize = size;
@@ -627,7 +628,7 @@ namespace WpfApplication1
 
             System.Windows.Forms.TextBox textBox = new System.Windows.Forms.TextBox
             {
-                Font = new System.Drawing.Font("B Nazanin", float.Parse("14")),
+                Font = font,
                 Size = new System.Drawing.Size(size.Width - 10, 50),
                 Location = new System.Drawing.Point(5, 40),
                 Text = input

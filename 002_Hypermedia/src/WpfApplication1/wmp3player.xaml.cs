@@ -45,6 +45,7 @@ namespace WpfApplication1
             if (_waveOut != null)
             {
                 _waveOut.Stop();
+                _waveOut.Dispose();
                 _waveOut = null;
             }
             this.Dispatcher.Invoke(new Action(() =>
@@ -117,6 +118,7 @@ namespace WpfApplication1
         }
         public wMP3player(Stream stream)
         {
+            InitializeComponent();
             this.stream = stream;
             slPosition.Maximum = _ms.Length;
             btnPlay.IsEnabled = true;
@@ -143,7 +145,12 @@ namespace WpfApplication1
                         using (var blockalign = new NAudio.Wave.BlockAlignReductionStream(pcmstream))
                         {
                             // A function callback is used because this code runs on a worker
-                            // thread with no window message loop.
+                            // thread with no window message loop. The device of the last play,
+                            // paused or stopped, is released first.
+                            if (_waveOut != null)
+                            {
+                                _waveOut.Dispose();
+                            }
                             _waveOut = new NAudio.Wave.WaveOut(NAudio.Wave.WaveCallbackInfo.FunctionCallback());
                             _waveOut.Init(blockalign);
                             if (_waveOut.PlaybackState != NAudio.Wave.PlaybackState.Playing)
@@ -257,6 +264,8 @@ namespace WpfApplication1
                     _fileResource.WriteCurrentPosition(slPosition.Value.ToString());
                 }
                 _waveOut.Stop();
+                _waveOut.Dispose();
+                _waveOut = null;
             }
         }
 

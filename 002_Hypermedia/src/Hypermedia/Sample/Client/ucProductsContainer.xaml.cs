@@ -395,10 +395,18 @@ namespace Hypermedia.Sample.Client
                 List<ProductResource>
                     items = null;
                 _client.SearchText = _searchText;
-                // The layout is cleared before the await, so it stays empty while the request is
-                // running.
+                // The layout is cleared after the await, so a failed request leaves the current
+                // list on screen and is shown in a message.
+                try
+                {
+                    items = await _client.MoreItems_GetFilterSearchProductsAsync(default(System.Threading.CancellationToken));
+                }
+                catch (Exception ex)
+                {
+                    System.Windows.MessageBox.Show(ex.Message);
+                    return;
+                }
                 this._LayoutRoot.Children.Clear();
-                items = await _client.MoreItems_GetFilterSearchProductsAsync(default(System.Threading.CancellationToken));
                 GridLengthConverter gridLengthConverter = new GridLengthConverter();
                 WpfApplication1.MyDataTemplateSelector.isMyProducts = false;
                 ucProductsContainer businessListItemLayoutControl = new ucProductsContainer(

@@ -46,6 +46,7 @@ namespace Hypermedia.Sample.Client
             this.Instance = this;
             LoadImages();
             SetImage(rank, System.Windows.Visibility.Visible, System.Windows.Visibility.Hidden);
+            this.Score = rank;
 
             //only when buying the product its possible to give score
             if (_product != null)
@@ -132,9 +133,8 @@ namespace Hypermedia.Sample.Client
         private static int intCount = 1;
         private int intScore;
         /// <summary>
-        /// Score holds the last submitted rank, and it is what the display falls back to when the
-        /// mouse leaves the grid. It stays 0 until a score is sent, even when the control was built
-        /// with a rank.
+        /// Score holds the rank given to the constructor, then the last submitted rank, and it is
+        /// what the display falls back to when the mouse leaves the grid.
         /// </summary>
         private int Score;
         private void imgScorePlus_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
@@ -163,8 +163,7 @@ namespace Hypermedia.Sample.Client
         {
             if (_isCommentEnabled)
             {
-                 // Restores the submitted Score, not the rank given to the constructor, so before
-                 // any click all yellow stars are hidden here.
+                 // Restores the rank given to the constructor, or the last submitted Score.
                  SetImage(Score, System.Windows.Visibility.Visible, System.Windows.Visibility.Hidden);
             }
         }

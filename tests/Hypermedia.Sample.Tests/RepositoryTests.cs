@@ -73,7 +73,7 @@ namespace Hypermedia.Sample.Tests
         [Fact]
         public async Task UsersAreLoadedFromLowerCaseAttributes()
         {
-            IUserRepository repository = StackOverflowProductRepository.FromXml(WriteXml(
+            IUserRepository repository = StackOverflowUserRepository.FromXml(WriteXml(
                 "<users><row id='4' name='Sara' mobile='0912' email='s@example.com' password='pw' /></users>"));
 
             var user = await repository.GetByIdAsync(4);

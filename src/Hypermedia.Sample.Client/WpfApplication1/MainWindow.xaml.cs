@@ -71,7 +71,7 @@ namespace WpfApplication1
 
         private async void btnLogin_Click(object sender, RoutedEventArgs e)
         {
-            new wLobin().ShowDialog();
+            new wLogin().ShowDialog();
             // Activation and password recovery store a token without loading the user.
             await NewClient().checkLogin(false);
             ShowUserName();

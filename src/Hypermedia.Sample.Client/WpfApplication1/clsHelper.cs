@@ -42,7 +42,7 @@ namespace WpfApplication1
         public static OrderResource inprogressOrder = new OrderResource();
         public static List<OrderResource> doneOrders = new List<OrderResource>();
 
-        public static async void handleJSONErrorAsync(HttpResponseMessage response, wLobin wlogin)
+        public static async void handleJSONErrorAsync(HttpResponseMessage response, wLogin wlogin)
         {
             try
             {
@@ -602,10 +602,10 @@ namespace WpfApplication1
             MemoryStream stream = new MemoryStream();
             format.Serialize(stream, bytes);
             stream.Position = 0;
-            frmForgot.strm = stream;
-            frmForgot frf = new frmForgot(isTrial, file, prRsc);
+            frmPdfReader.strm = stream;
+            frmPdfReader pdfReader = new frmPdfReader(isTrial, file, prRsc);
             bsyIndc.IsBusy = false;
-            frf.ShowDialog();
+            pdfReader.ShowDialog();
         }
 
         public static System.Windows.Forms.DialogResult ShowInputDialog(ref string input)

@@ -9,9 +9,9 @@ namespace WpfApplication1
     /// </summary>
     public partial class wForgot : Window
     {
-        private wLobin _wlogin;
+        private wLogin _wlogin;
 
-        public wForgot(wLobin wlogin)
+        public wForgot(wLogin wlogin)
         {
             InitializeComponent();
             _wlogin = wlogin;

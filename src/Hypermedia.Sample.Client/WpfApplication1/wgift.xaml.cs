@@ -17,7 +17,7 @@ namespace WpfApplication1
         /// Static flag set only after a successful send, for the caller to read once this window
         /// closes.
         /// </summary>
-        public static bool senRresult = false;
+        public static bool sendResult = false;
         private Hypermedia.Sample.Resources.ProductResource _product;
         public wGift(Hypermedia.Sample.Resources.ProductResource product)
         {
@@ -81,7 +81,7 @@ namespace WpfApplication1
                          }
                         
                          MessageBox.Show("ارسال هدیه با موفقیت صورت پذیرفت");
-                         senRresult = true;
+                         sendResult = true;
                          Close();
                      }
                  });

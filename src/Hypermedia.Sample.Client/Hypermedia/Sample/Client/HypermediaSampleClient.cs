@@ -242,7 +242,7 @@ namespace Hypermedia.Sample.Client
                 {
                     if (showLogin)
                     {
-                        new wLobin().ShowDialog();
+                        new wLogin().ShowDialog();
                     }
                     return;
                 }

@@ -649,9 +649,9 @@ namespace Hypermedia.Sample.Client
         {
             var giftwindow = new wGift(this._product);
             giftwindow.ShowDialog();
-            // senRresult is a static member read after the modal dialog closes. When it is true,
+            // sendResult is a static member read after the modal dialog closes. When it is true,
             // the product view closes as well.
-            if (wGift.senRresult == true)
+            if (wGift.sendResult == true)
             {
                 HideHandlerDialog();
             }

@@ -9,10 +9,10 @@ using Hypermedia.Sample.Data;
 namespace WpfApplication1
 {
     /// <summary>
-    /// Interaction logic for wLobin.xaml: sign-in, registration and activation with the SMS code,
+    /// Interaction logic for wLogin.xaml: sign-in, registration and activation with the SMS code,
     /// one tab each in tbMain, and the way to wForgot.
     /// </summary>
-    public partial class wLobin : Window
+    public partial class wLogin : Window
     {
         /// <summary>
         /// Set by clsHelper.handleJSONErrorAsync when the server asks for a captcha. While it is
@@ -20,7 +20,7 @@ namespace WpfApplication1
         /// </summary>
         public string strCaptchaRand;
 
-        public wLobin()
+        public wLogin()
         {
             InitializeComponent();
         }

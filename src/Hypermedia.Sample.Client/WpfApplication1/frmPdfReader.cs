@@ -14,7 +14,7 @@ namespace WpfApplication1
     /// For a trial it closes after review_time minutes (review_time × clsHelper.BaseMiliSecond),
     /// one BaseMiliSecond when it is not set.
     /// </summary>
-    public class frmForgot : Form
+    public class frmPdfReader : Form
     {
         public static MemoryStream strm;
 
@@ -23,7 +23,7 @@ namespace WpfApplication1
         private Timer tmrTrial;
         private bool started = false;
 
-        public frmForgot(bool isTrial, FileResource file, ProductResource product)
+        public frmPdfReader(bool isTrial, FileResource file, ProductResource product)
         {
             Text = product.name;
             RightToLeft = RightToLeft.Yes;

@@ -11,37 +11,37 @@ namespace Hypermedia.Sample.StackOverflow
     /// <remarks>
     /// This class implements <see cref="IUserRepository"/>.
     /// </remarks>
-    public sealed class StackOverflowProductRepository
+    public sealed class StackOverflowUserRepository
         : StackOverflowRepository<User>, IUserRepository
     {
         /// <summary>
-        /// Initializes new instance of the <see cref="StackOverflowProductRepository"/> class.
+        /// Initializes new instance of the <see cref="StackOverflowUserRepository"/> class.
         /// </summary>
         /// <param name="users">
         /// A sequence of users that will be stored in repository.
         /// </param>
-        public StackOverflowProductRepository(IEnumerable<User> users)
+        public StackOverflowUserRepository(IEnumerable<User> users)
             : base(users)
         {
         }
 
         /// <summary>
-        /// Initializes new instance of the <see cref="StackOverflowProductRepository"/> class
+        /// Initializes new instance of the <see cref="StackOverflowUserRepository"/> class
         /// with data loaded from the given file.
         /// </summary>
         /// <param name="file">
         /// XML file that resources will be loaded from it.
         /// </param>
         /// <returns>
-        /// A <see cref="StackOverflowProductRepository"/> object.
+        /// A <see cref="StackOverflowUserRepository"/> object.
         /// </returns>
-        public static StackOverflowProductRepository FromXml(string file)
+        public static StackOverflowUserRepository FromXml(string file)
         {
             // Load reads the whole file, so a missing file or malformed XML throws before
             // construction.
             var document = new XmlDocument();
             document.Load(file);
-            return new StackOverflowProductRepository(FromXml(document));
+            return new StackOverflowUserRepository(FromXml(document));
         }
 
         /// <summary>

@@ -37,25 +37,24 @@ namespace WpfApplication1
                     return MyProductsTemplate_NotArchive;
                 }
 
-                // The explicit cast to Product is needed to read price. A price of zero or below
-                // counts as free, so the four price/cart cases cover every value and one of them
-                // always returns.
-                if (((Product)(ProductResource)item).price <= 0 && isCart)
+                // A price of zero or below counts as free, so the four price/cart cases cover every
+                // value and one of them always returns.
+                if (((ProductResource)item).price <= 0 && isCart)
                 {
                     return Free_Removable_Template;
                 }
 
-                if (((Product)(ProductResource)item).price <= 0 && !isCart)
+                if (((ProductResource)item).price <= 0 && !isCart)
                 {
                     return NotRemovable_FreeTemplate;
                 }
 
-                if (((Product)(ProductResource)item).price > 0 && !isCart)
+                if (((ProductResource)item).price > 0 && !isCart)
                 {
                     return NotRemovable_NotFree_Template;
                 }
 
-                if (((Product)(ProductResource)item).price > 0 && isCart)
+                if (((ProductResource)item).price > 0 && isCart)
                 {
                     return NotFree_Removable_Template;
                 }

@@ -46,11 +46,11 @@ namespace WpfApplication1
         {
             try
             {
-                Stream streeam = await response.Content
+                Stream stream = await response.Content
                         .ReadAsStreamAsync();
-                string responseString = new StreamReader(streeam, Encoding.UTF8).ReadToEnd();
-                JavaScriptSerializer jSearializer = new JavaScriptSerializer();
-                errorObj errorObjret = jSearializer.Deserialize<errorObj>(responseString);
+                string responseString = new StreamReader(stream, Encoding.UTF8).ReadToEnd();
+                JavaScriptSerializer serializer = new JavaScriptSerializer();
+                errorObj errorObjret = serializer.Deserialize<errorObj>(responseString);
 
                 if (errorObjret.errors != null)
                 {
@@ -310,8 +310,8 @@ namespace WpfApplication1
                         {
                             w.Dispatcher.Invoke(new Func<Task>(async () =>
                             {
-                                progressBar.Maximum = double.Parse(e.TotalBytes.ToString());
-                                progressBar.Value = double.Parse(e.BytesTransferred.ToString());
+                                progressBar.Maximum = (double)e.TotalBytes;
+                                progressBar.Value = e.BytesTransferred;
                             }));
                         };
                         progressBar.Visibility = System.Windows.Visibility.Visible;
@@ -325,9 +325,7 @@ namespace WpfApplication1
                             Timeout = TimeSpan.FromMinutes(120)
                         };
 
-                        var response = client.GetAsync(fileR.url, cancelToken);
-
-                        using HttpResponseMessage responseR = await response;
+                        using HttpResponseMessage responseR = await client.GetAsync(fileR.url, cancelToken);
                         HttpContent content = responseR.Content;
 
                         if (responseR.IsSuccessStatusCode)
@@ -421,7 +419,7 @@ namespace WpfApplication1
                         }
                         else
                         {
-                            Base.handleJSONErrorAsync(response.Result);
+                            Base.handleJSONErrorAsync(responseR);
                         }
                     }
                 }
@@ -611,7 +609,7 @@ namespace WpfApplication1
         public static System.Windows.Forms.DialogResult ShowInputDialog(ref string input)
         {
             System.Drawing.Size size = new System.Drawing.Size(200, 200);
-            using System.Drawing.Font font = new System.Drawing.Font("B Nazanin", float.Parse("14"));
+            using System.Drawing.Font font = new System.Drawing.Font("B Nazanin", 14f);
             using System.Windows.Forms.Form inputBox = new System.Windows.Forms.Form();
             inputBox.RightToLeft = System.Windows.Forms.RightToLeft.Yes;
             inputBox.Font = font;
@@ -697,8 +695,7 @@ namespace WpfApplication1
                         _LayoutRoot.Children.Clear();
                         ucProductsContainer uc = new ucProductsContainer(new KeyValuePair<string, string>("", ""), prLst, _LayoutRoot, false, new CategoryResource(), false, null);
                         RowDefinition rdNewRow = new RowDefinition();
-                        System.Windows.GridLengthConverter gridLengthConvert = new System.Windows.GridLengthConverter();
-                        rdNewRow.Height = (System.Windows.GridLength)gridLengthConvert.ConvertFromString("auto");
+                        rdNewRow.Height = System.Windows.GridLength.Auto;
                         _LayoutRoot.RowDefinitions.Add(rdNewRow);
                         _LayoutRoot.Children.Add(uc);
                         uc.SetValue(System.Windows.Controls.Grid.RowProperty, 0);

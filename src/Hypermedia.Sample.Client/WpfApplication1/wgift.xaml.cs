@@ -57,9 +57,8 @@ namespace WpfApplication1
                 await this.Dispatcher.Invoke<Task>(async () =>
                  {
                      Hypermedia.Sample.Data.User user = new Hypermedia.Sample.Data.User();
-                     var tmp = await user.sendGift(_product, txtMobile.Text);
                      // When sendGift returns false, nothing is shown and the window stays open.
-                     if (tmp)
+                     if (await user.sendGift(_product, txtMobile.Text))
                      {
                          // A gifted product no longer belongs to the sender, so it is removed from
                          // the local bought list. If several entries share the id, only the last

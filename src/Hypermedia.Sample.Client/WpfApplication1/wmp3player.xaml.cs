@@ -248,8 +248,7 @@ namespace WpfApplication1
             if (_waveOut != null)
             {
                 // Maps the 0–100 slider to NAudio's 0.0–1.0 volume. For example, 50 becomes 0.5.
-                float t = (float)(slVolume.Value / 100);
-                _waveOut.Volume = t;
+                _waveOut.Volume = (float)(slVolume.Value / 100);
             }
         }
 
@@ -271,8 +270,7 @@ namespace WpfApplication1
 
         private void slPosition_ValueChanged(object sender, System.Windows.RoutedPropertyChangedEventArgs<double> e)
         {
-            long value = (long)slPosition.Value;
-            changePosition(value);
+            changePosition((long)slPosition.Value);
         }
 
         public void changePosition(long Value)

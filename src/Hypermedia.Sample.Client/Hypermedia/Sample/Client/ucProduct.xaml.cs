@@ -32,7 +32,7 @@ namespace Hypermedia.Sample.Client
         /// StackPanel inside a ScrollViewer, which is scrolled back to the top. If that chain is
         /// shaped differently, the scroll is skipped and any exception is swallowed.
         /// </summary>
-        public ucProduct(ProductResource ptoduct, Grid layoutRoot, Grid layoutRoot_ancestor)
+        public ucProduct(ProductResource product, Grid layoutRoot, Grid layoutRoot_ancestor)
         {
             LayoutRoot_ancestor = layoutRoot_ancestor;
             try
@@ -46,11 +46,11 @@ namespace Hypermedia.Sample.Client
             InitializeComponent();
             this.FontFamily = new System.Windows.Media.FontFamily("B Nazanin");
             _layoutRoot = layoutRoot;
-            _product = ptoduct;
+            _product = product;
 
             // The star control gets the rank rounded with Math.Round, which rounds halves to even
             // by default. So 3.5 shows 4 stars, but 2.5 shows 2.
-            ucRating ucStar = new ucRating((int)Math.Round((double)_product.rank), this, true, _product);
+            ucRating ucStar = new ucRating((int)Math.Round(_product.rank), this, true, _product);
             stkRating.Children.Add(ucStar);
 
             if (_product.scores.Count > 0)
@@ -66,7 +66,7 @@ namespace Hypermedia.Sample.Client
             {
                 lblAllScores.Content = ("(از " + _product.scores_count + " نظر)");
 
-                lblAllScores.Content = ( "میانگین امتیاز این محصول " + (int)(Math.Round((double)_product.rank)) + " (از " + _product.scores_count + " رای)");
+                lblAllScores.Content = ( "میانگین امتیاز این محصول " + (int)Math.Round(_product.rank) + " (از " + _product.scores_count + " رای)");
             }
             else
             {
@@ -105,14 +105,11 @@ namespace Hypermedia.Sample.Client
             lstBxMain.ItemsSource = VisList;
             lstBxTrial.ItemsSource = VisList;
 
-            string findimagepath = "pack://application:,,,/Resources/return2.png";
-            imgBtnBack.ImageSource = new BitmapImage(new Uri(findimagepath));
+            imgBtnBack.ImageSource = new BitmapImage(new Uri("pack://application:,,,/Resources/return2.png"));
 
-            string findimagepath2 = "pack://application:,,,/Resources/Present-icon.png";
-            imgGift.ImageSource = new BitmapImage(new Uri(findimagepath2));
+            imgGift.ImageSource = new BitmapImage(new Uri("pack://application:,,,/Resources/Present-icon.png"));
 
-             string findimagepath3 = "pack://application:,,,/Resources/share.png";
-            imgShare.ImageSource = new BitmapImage(new Uri(findimagepath3));
+            imgShare.ImageSource = new BitmapImage(new Uri("pack://application:,,,/Resources/share.png"));
             
             // A bundled placeholder cover is set first. It stays only when thumbnail_url is null
             // or empty.

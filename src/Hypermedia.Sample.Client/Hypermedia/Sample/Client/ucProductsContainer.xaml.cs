@@ -35,18 +35,18 @@ namespace Hypermedia.Sample.Client
         private CategoryResource _parentCat;
         ucShowPrice _thePrice;
         private IReadOnlyList<ProductResource> _products;
-        private bool IsSimilarProducrs = false;
+        private bool IsSimilarProducts = false;
         /// <summary>
         /// Builds one product list screen. Similar-product mode cuts the list to 14 items and hides
         /// the More and Back buttons; otherwise a click on a product opens its details in
         /// _LayoutRoot.
         /// </summary>
-        public ucProductsContainer(KeyValuePair<string, string> cat, IReadOnlyList<ProductResource> products, Grid LayoutRoot, bool isListLoad, CategoryResource parentCat, bool isSimilarProducrs = false, ucShowPrice thePrice = null)
+        public ucProductsContainer(KeyValuePair<string, string> cat, IReadOnlyList<ProductResource> products, Grid LayoutRoot, bool isListLoad, CategoryResource parentCat, bool isSimilarProducts = false, ucShowPrice thePrice = null)
         {
-            this.IsSimilarProducrs = isSimilarProducrs;
+            this.IsSimilarProducts = isSimilarProducts;
             InitializeComponent();
             var backImageUrl = new Uri("pack://application:,,,/Resources/return2.png");
-            if (!isSimilarProducrs)
+            if (!isSimilarProducts)
             {
                 imgBtnBack.ImageSource = new BitmapImage(backImageUrl);
             }
@@ -55,7 +55,7 @@ namespace Hypermedia.Sample.Client
                 // Keeps only the first 14 products. The counter moves only for items that are
                 // added, so after 14 it stays at 15 and the rest of the loop adds nothing. For 20
                 // products this gives 14.
-                List<ProductResource> products_10_New = new List<ProductResource>();
+                List<ProductResource> firstProducts = new List<ProductResource>();
 
                 int productPosition = 1;
                 foreach (var item in products)
@@ -63,7 +63,7 @@ namespace Hypermedia.Sample.Client
                     if (productPosition <= 14)
                     {
 
-                        products_10_New.Add(item);
+                        firstProducts.Add(item);
                         productPosition++;
                     }
 
@@ -71,7 +71,7 @@ namespace Hypermedia.Sample.Client
 
                 // The parameter is reassigned here, so later uses of products, including
                 // _products, see the cut-down list.
-                products = products_10_New;
+                products = firstProducts;
                 btnMore.Visibility = Visibility.Collapsed;
                 btnBack.Visibility = Visibility.Collapsed;
             }
@@ -95,7 +95,7 @@ namespace Hypermedia.Sample.Client
             this._products = products;
             InitializeComponent();
 
-            if (!isSimilarProducrs)
+            if (!isSimilarProducts)
             {
                 imgBtnBack.ImageSource = new BitmapImage(backImageUrl);
                 lbCatsTitle.IsEnabled = true;
@@ -103,7 +103,7 @@ namespace Hypermedia.Sample.Client
             else
             {
 
-                this.IsSimilarProducrs = true;
+                this.IsSimilarProducts = true;
                 lbCatsTitle.IsEnabled = false;
             }
             this._parentCat = parentCat;
@@ -139,14 +139,14 @@ namespace Hypermedia.Sample.Client
             {
                 _thePrice = thePrice;
             }
-            if (!isSimilarProducrs)
+            if (!isSimilarProducts)
             {
                 imgBtnBack.ImageSource = new BitmapImage(backImageUrl);
             }
             else
             {
 
-                this.IsSimilarProducrs = true;
+                this.IsSimilarProducts = true;
             }
 
         }
@@ -154,7 +154,7 @@ namespace Hypermedia.Sample.Client
         /// The getter always returns true whatever was set last. Only the setter has an effect, by
         /// showing or collapsing the Back button.
         /// </summary>
-        public bool IsBackPossibe
+        public bool IsBackPossible
         {
             set
             {
@@ -219,23 +219,23 @@ namespace Hypermedia.Sample.Client
                 try
                 {
 
-                    ProductResource thePorduct = await _client.GetProductByIdAsync(int.Parse(((Button)sender).Tag.ToString()), lstBxMain, clickedIndicator);
+                    ProductResource theProduct = await _client.GetProductByIdAsync(int.Parse(((Button)sender).Tag.ToString()), lstBxMain, clickedIndicator);
 
-                    if (thePorduct != null)
+                    if (theProduct != null)
                     {
                         // _parentCat must not be null here, or this line throws and the exception
                         // message is shown.
-                        thePorduct.cat_key = this._parentCat.id;
+                        theProduct.cat_key = this._parentCat.id;
                         // Switches to the wrap layout even when the screen was opened in list
                         // mode.
                         this.lstBxMain.ItemsPanel = (ItemsPanelTemplate)this.Resources["Cat_View_Template"];
-                        Client.ucProduct uc = new Client.ucProduct(thePorduct, this._LayoutRoot, _LayoutRoot_main);
+                        Client.ucProduct uc = new Client.ucProduct(theProduct, this._LayoutRoot, _LayoutRoot_main);
                         // Similar-product screens add the details control to _LayoutRoot_main, so
                         // that field must be set by the caller. Other screens add it to
                         // _LayoutRoot.
-                        if (this.IsSimilarProducrs)
+                        if (this.IsSimilarProducts)
                         {
-                            uc.isSimilar = this.IsSimilarProducrs;
+                            uc.isSimilar = this.IsSimilarProducts;
                             this._LayoutRoot_main.Children.Add(uc);
                         }else
                         {
@@ -407,7 +407,6 @@ namespace Hypermedia.Sample.Client
                     return;
                 }
                 this._LayoutRoot.Children.Clear();
-                GridLengthConverter gridLengthConverter = new GridLengthConverter();
                 WpfApplication1.MyDataTemplateSelector.isMyProducts = false;
                 ucProductsContainer businessListItemLayoutControl = new ucProductsContainer(
            new KeyValuePair<string, string>("موارد بیشتر نتایج جستجو", "موارد بیشتر نتایج جستجو"), items, this._LayoutRoot, true, new CategoryResource { id = "" });
@@ -578,18 +577,18 @@ namespace Hypermedia.Sample.Client
 
                             // A new list is assigned rather than removing from the old one, so the
                             // ListBox refreshes without needing change notifications.
-                            List<ProductResource> products_10_New = new List<ProductResource>();
+                            List<ProductResource> remainingProducts = new List<ProductResource>();
 
                             foreach (var item in curProducts)
                             {
                                 if (item.id != theproductId)
                                 {
-                                    products_10_New.Add(item);
+                                    remainingProducts.Add(item);
                                 }
 
                             }
 
-                            this.lstBxMain.ItemsSource = products_10_New;
+                            this.lstBxMain.ItemsSource = remainingProducts;
                         }
                     }
                 }

@@ -8,7 +8,6 @@ using Hypermedia.Sample.Resources;
 using Hypermedia.Sample.Client.Properties;
 using Hypermedia.Sample.Data;
 using System.Threading;
-using System.Windows.Input;
 using Xceed.Wpf.Toolkit;
 using Hypermedia.Sample.Client;
 using WpfApplication1;
@@ -226,7 +225,7 @@ namespace Hypermedia.Sample.Client
                 this.Score = this.intScore;
                 ScoreResource model = new ScoreResource
                 {
-                    rank = float.Parse(this.Score.ToString())
+                    rank = this.Score
                 };
                 // A comment that is only whitespace is left out of the model instead of being sent
                 // blank.

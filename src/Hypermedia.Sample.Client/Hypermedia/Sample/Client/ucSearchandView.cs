@@ -6,7 +6,6 @@ using System.Windows.Media;
 using Hypermedia.Sample.Resources;
 using Hypermedia.Sample.Client.Properties;
 using Hypermedia.Sample.Data;
-using System.Windows.Input;
 using Xceed.Wpf.Toolkit;
 using Hypermedia.Sample.Client;
 using WpfApplication1;
@@ -31,8 +30,7 @@ namespace Hypermedia.Sample.Client
             
             InitializeComponent();
 
-            string srcSearch = "pack://application:,,,/Resources/search-icon.png";
-            this.imgBrushSearch.ImageSource = new BitmapImage(new Uri(srcSearch));
+            this.imgBrushSearch.ImageSource = new BitmapImage(new Uri("pack://application:,,,/Resources/search-icon.png"));
         }
         /// <summary>
         /// search using Enter key in keyboard

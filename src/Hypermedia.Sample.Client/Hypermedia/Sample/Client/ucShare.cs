@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using WpfApplication1;
 using System.Net.Http;
-using System.Diagnostics;
 
 namespace Hypermedia.Sample.Client
 {

@@ -289,8 +289,8 @@ namespace WpfApplication1
                                 loadPDFs(pdfbytes, clickedIndicator, isTrial, fileR, prRsc);
                                 break;
                             case "epub":
-                                wEpub wne = new wEpub(fileNameForCheck, clickedIndicator, isTrial, fileR, prRsc);
-                                wne.ShowDialog();
+                                wEpub epubReader = new wEpub(fileNameForCheck, clickedIndicator, isTrial, fileR, prRsc);
+                                epubReader.ShowDialog();
                                 break;
                             case "mp3":
                                 playMP3(clickedIndicator, fileR, isTrial, prRsc, false,null);
@@ -383,8 +383,8 @@ namespace WpfApplication1
 
                                         if (File.Exists(saveFileName))
                                         {
-                                            wEpub wne = new wEpub(saveFileName, clickedIndicator, isTrial, fileR, prRsc);
-                                            wne.ShowDialog();
+                                            wEpub epubReader = new wEpub(saveFileName, clickedIndicator, isTrial, fileR, prRsc);
+                                            epubReader.ShowDialog();
                                         }
                                     }
                                     break;
@@ -407,8 +407,8 @@ namespace WpfApplication1
                                     if (result.Length > 0)
                                     {
                                         byte[] mp3bytes = decodeFile(result);
-                                        wMP3player wp3P = new wMP3player(new MemoryStream(mp3bytes), clickedIndicator, isTrial, fileR, prRsc,false,null);
-                                        wp3P.ShowDialog();
+                                        wMP3player mp3Player = new wMP3player(new MemoryStream(mp3bytes), clickedIndicator, isTrial, fileR, prRsc,false,null);
+                                        mp3Player.ShowDialog();
                                     }
                                     else
                                     {

@@ -626,15 +626,15 @@ namespace Hypermedia.Sample.Client
         private void btnShowComments_Click(object sender, RoutedEventArgs e)
         {
             var owner = Window.GetWindow(this);
-            var tx = new wComments(_product.scores);
+            var commentsWindow = new wComments(_product.scores);
 
             // Passing 0 here, instead of the 4 used inline, is what lets the dialog show more than
             // the inline preview.
             var ucshow = new ucShowComments(_product, this,0);
 
-            tx.Content = ucshow;
+            commentsWindow.Content = ucshow;
 
-            tx.ShowDialog();
+            commentsWindow.ShowDialog();
         }
 
         private void btnBack_Click(object sender, RoutedEventArgs e)
